@@ -1,0 +1,43 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Input;
+
+namespace CSM.Controls
+{
+    /// <summary>
+    /// A list of actions shown as buttons; a click on one executes Command with that item.
+    /// </summary>
+    public class ActionsList : ItemsControl
+    {
+        public ICommand Command { get; set; }
+
+        public ActionsList()
+        {
+            AddHandler(ButtonBase.ClickEvent, new RoutedEventHandler(OnItemClick));
+        }
+
+        protected override bool IsItemItsOwnContainerOverride(object item)
+        {
+            return item is Button;
+        }
+
+        protected override DependencyObject GetContainerForItemOverride()
+        {
+            return new Button { HorizontalContentAlignment = HorizontalAlignment.Left };
+        }
+
+        private void OnItemClick(object sender, RoutedEventArgs e)
+        {
+            var container = e.OriginalSource as Button;
+            if (container == null || ItemContainerGenerator.ItemFromContainer(container) == DependencyProperty.UnsetValue)
+                return;
+
+            var command = Command;
+            var parameter = ItemContainerGenerator.ItemFromContainer(container);
+            if (command != null && command.CanExecute(parameter))
+                command.Execute(parameter);
+            e.Handled = true;
+        }
+    }
+}
