@@ -96,6 +96,7 @@ namespace CSM.Controls
 			}
 
 			InitializeComponent();
+			UpdateSelectionBrush();
 		}
 
 		public TimeSpan Value

@@ -601,7 +601,8 @@ namespace CSM.Controls.Scene
             {
                 var background = BackgroundColor;
 
-                var color = ((uint)(background.R) << 16) + ((uint)(background.G) << 8) + ((uint)(background.B));
+                // A COLORREF is 0x00BBGGRR.
+                var color = ((uint)(background.B) << 16) + ((uint)(background.G) << 8) + ((uint)(background.R));
                 _nativeBackgroundBrush = NativeMethods.CreateSolidBrush(color);
             }
 
