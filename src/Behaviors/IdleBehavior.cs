@@ -26,9 +26,9 @@ namespace CSM.Controls.Behaviors
                 typeof(IdleBehavior),
                 new FrameworkPropertyMetadata(false));
 
-        public static readonly DependencyProperty IdleOnMouseExitProperty =
+        public static readonly DependencyProperty IdleWhenMouseExitProperty =
             DependencyProperty.Register(
-                "IdleOnMouseExit",
+                "IdleWhenMouseExit",
                 typeof(bool),
                 typeof(IdleBehavior),
                 new FrameworkPropertyMetadata(true));
@@ -74,8 +74,8 @@ namespace CSM.Controls.Behaviors
         
         public bool IdleWhenMouseExit
         {
-            get { return (bool)GetValue(IdleOnMouseExitProperty); }
-            set { SetValue(IdleOnMouseExitProperty, value); }
+            get { return (bool)GetValue(IdleWhenMouseExitProperty); }
+            set { SetValue(IdleWhenMouseExitProperty, value); }
         }
 
         public bool IdleWhenMouseOver
@@ -129,6 +129,12 @@ namespace CSM.Controls.Behaviors
 
         private void Target_MouseLeave(object sender, MouseEventArgs e)
         {
+            // With IdleWhenMouseExit off, leaving leaves the timer to decide.
+            if (!IdleWhenMouseExit)
+            {
+                return;
+            }
+
             // While the element or a child holds mouse capture, leaving does not go idle, and the
             // timer keeps running, so the tick repeats the same capture check.
             if (!IgnoreMouseCapture && this.AssociatedObject.IsMouseCaptureWithin)
