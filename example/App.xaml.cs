@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace CSM.Controls.Example
+{
+    public partial class App : Application
+    {
+    }
+}
