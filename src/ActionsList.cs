@@ -29,12 +29,13 @@ namespace CSM.Controls
 
         private void OnItemClick(object sender, RoutedEventArgs e)
         {
+            // Only a click on an item's own container counts, not on a button inside an item.
             var container = e.OriginalSource as Button;
-            if (container == null || ItemContainerGenerator.ItemFromContainer(container) == DependencyProperty.UnsetValue)
+            var parameter = container == null ? DependencyProperty.UnsetValue : ItemContainerGenerator.ItemFromContainer(container);
+            if (parameter == DependencyProperty.UnsetValue)
                 return;
 
             var command = Command;
-            var parameter = ItemContainerGenerator.ItemFromContainer(container);
             if (command != null && command.CanExecute(parameter))
                 command.Execute(parameter);
             e.Handled = true;

@@ -12,9 +12,6 @@ namespace CSM.Controls.Windows
     /// </summary>
     public static class WindowZOrderManager
     {
-        private const uint SWP_NOSIZE = 0x0001;
-        private const uint SWP_NOMOVE = 0x0002;
-
         public static readonly DependencyProperty WindowZOrderProperty =
             DependencyProperty.RegisterAttached("WindowZOrder", typeof(int?), typeof(WindowZOrderManager),
                 new FrameworkPropertyMetadata(null, OnWindowZOrderChanged));
@@ -53,7 +50,7 @@ namespace CSM.Controls.Windows
             {
                 var handle = new WindowInteropHelper(w).Handle;
                 if (handle != IntPtr.Zero)
-                    NativeMethods.SetWindowPos(handle, IntPtr.Zero, 0, 0, 0, 0, SWP_NOMOVE | SWP_NOSIZE | NativeMethods.SWP_NOACTIVATE);
+                    NativeMethods.SetWindowPos(handle, IntPtr.Zero, 0, 0, 0, 0, NativeMethods.SWP_NOMOVE | NativeMethods.SWP_NOSIZE | NativeMethods.SWP_NOACTIVATE);
             }
         }
     }
