@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Text;
 
 namespace CSM.Common
 {
@@ -10,7 +11,12 @@ namespace CSM.Common
         /// </summary>
         public static CultureInfo SystemCultureInfo
         {
-            get { return new CultureInfo(NativeMethods.GetUserDefaultLCID(), true); }
+            get
+            {
+                var name = new StringBuilder(NativeMethods.LOCALE_NAME_MAX_LENGTH);
+                NativeMethods.GetUserDefaultLocaleName(name, name.Capacity);
+                return new CultureInfo(name.ToString(), true);
+            }
         }
     }
 }
