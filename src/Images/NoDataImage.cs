@@ -1,3 +1,4 @@
+// Placeholder art: a blank image stands in for the "no video" picture, which is not part of this repository.
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
