@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using CSM.Common.Extensions;
 
 namespace CSM.Controls
 {
@@ -35,9 +36,7 @@ namespace CSM.Controls
             if (parameter == DependencyProperty.UnsetValue)
                 return;
 
-            var command = Command;
-            if (command != null && command.CanExecute(parameter))
-                command.Execute(parameter);
+            Command.SafeExecute(parameter);
             e.Handled = true;
         }
     }
