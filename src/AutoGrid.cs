@@ -13,11 +13,11 @@ namespace CSM.Controls
         #region Attached properties
 
         /// <summary>
-        /// Number of empty cells left before the child. AffectsMeasure makes a change rerun the
-        /// layout pass below.
+        /// Number of empty cells left before the child. AffectsParentMeasure makes a change rerun
+        /// the grid's layout pass below.
         /// </summary>
         public static readonly DependencyProperty SkipCellsProperty = DependencyProperty.RegisterAttached("SkipCells", typeof(int), typeof(AutoGrid),
-            new FrameworkPropertyMetadata(0, FrameworkPropertyMetadataOptions.AffectsMeasure));
+            new FrameworkPropertyMetadata(0, FrameworkPropertyMetadataOptions.AffectsParentMeasure));
 
         public static int GetSkipCells(DependencyObject obj)
         {

@@ -34,5 +34,13 @@ namespace CSM.Controls
         {
             return new CollapsablePanesControlItem();
         }
+
+        /// <summary>
+        /// Any other element is wrapped in one too, so the panel never gets another child type.
+        /// </summary>
+        protected override bool IsItemItsOwnContainerOverride(object item)
+        {
+            return item is CollapsablePanesControlItem;
+        }
     }
 }

@@ -75,6 +75,8 @@ namespace CSM.Controls
         public ContextMenuButton()
         {
             InitializeComponent();
+            // Each button gets its own list; the metadata default is one instance shared by all.
+            SetCurrentValue(MenuItemsProperty, new List<ContextAction>());
         }
 
         protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)

@@ -110,6 +110,8 @@ namespace CSM.Controls
 		/// </summary>
 		protected override void OnClosing( CancelEventArgs e )
 		{
+			base.OnClosing( e );
+
 			if( !( DataContext is DialogViewModel dialogViewModel ) )
 			{
 				return;

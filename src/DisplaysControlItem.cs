@@ -11,7 +11,7 @@ namespace CSM.Controls
 		/// </summary>
 		public static readonly DependencyProperty PositionProperty =
 			DependencyProperty.Register("Position", typeof(Rect), typeof(DisplaysControlItem),
-				new FrameworkPropertyMetadata(Rect.Empty, FrameworkPropertyMetadataOptions.AffectsMeasure));
+				new FrameworkPropertyMetadata(Rect.Empty, FrameworkPropertyMetadataOptions.AffectsParentMeasure));
 
 		/// <summary>
 		/// Bindings without an explicit Mode write IsPrimary and IsAvailable back to their source.

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 
 namespace CSM.Controls
 {
@@ -23,6 +24,11 @@ namespace CSM.Controls
             DependencyProperty.RegisterAttached(
                 "IsAttached", typeof(bool), typeof(GridViewColumnVisibilityManager),
                 new PropertyMetadata(false, OnIsAttachedPropertyChanged));
+
+        private static readonly DependencyProperty ViewProperty =
+            DependencyProperty.RegisterAttached(
+                "View", typeof(ViewBase), typeof(GridViewColumnVisibilityManager),
+                new PropertyMetadata(null, OnListViewViewChanged));
 
         public static void SetIsVisible(DependencyObject element, bool value)
         {
@@ -57,10 +63,10 @@ namespace CSM.Controls
                 throw new InvalidOperationException(
                     "GridViewColumnVisibilityManager must be attached to ListView");
 
-            // Hook View property changed to listen to GridView instance changes
-            DependencyPropertyDescriptor
-                .FromProperty(ListView.ViewProperty, typeof(ListView))
-                .AddValueChanged(listView, OnListViewViewChanged);
+            // Hook View property changed to listen to GridView instance changes. The binding
+            // lives on the list, so unlike a property descriptor's handler it does not keep the
+            // list alive.
+            BindingOperations.SetBinding(listView, ViewProperty, new Binding("View") { Source = listView });
 
             // Runs once for the current View; later View replacements are handled by the hook
             // above.
@@ -85,9 +91,9 @@ namespace CSM.Controls
                 gridView.Columns.Remove(column);
         }
 
-        private static void OnListViewViewChanged(object sender, EventArgs e)
+        private static void OnListViewViewChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            HideListViewColumns((ListView)sender);
+            HideListViewColumns((ListView)d);
         }
     }
 }

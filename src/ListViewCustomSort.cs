@@ -25,17 +25,17 @@ namespace CSM.Controls
 			if (e.NewValue == null)
 			{
 				Trace.Assert(e.OldValue != null, null);
-				// A change to null means a comparer was set before, so the handler exists to
+				// A change to null means a comparer was set before, so the binding exists to
 				// remove.
-				ListViewCustomSort.ItemsSourceProperty.RemoveValueChanged(d, new EventHandler(ListViewCustomSort.OnListViewItemsSourceChanged));
+				BindingOperations.ClearBinding(d, ListViewCustomSort.ItemsSourceProperty);
 				ListViewCustomSort.SetListViewComparer(d, null);
 				return;
 			}
 			// Hook ItemsSource only on the first non-null comparer, so swapping comparers never
-			// adds a second handler.
+			// adds a second binding.
 			if (e.OldValue == null)
 			{
-				ListViewCustomSort.ItemsSourceProperty.AddValueChanged(d, new EventHandler(ListViewCustomSort.OnListViewItemsSourceChanged));
+				BindingOperations.SetBinding(d, ListViewCustomSort.ItemsSourceProperty, new Binding("ItemsSource") { Source = d });
 			}
 			ListViewCustomSort.SetListViewComparer(d, (IComparer)e.NewValue);
 		}
@@ -43,9 +43,8 @@ namespace CSM.Controls
 		/// <summary>
 		/// A new ItemsSource brings a different default view, so the comparer must be reapplied.
 		/// </summary>
-		private static void OnListViewItemsSourceChanged(object sender, EventArgs e)
+		private static void OnListViewItemsSourceChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
-			DependencyObject dependencyObject = (DependencyObject)sender;
 			ListViewCustomSort.SetListViewComparer(dependencyObject, ListViewCustomSort.GetComparer(dependencyObject));
 		}
 
@@ -64,6 +63,10 @@ namespace CSM.Controls
 		}
 
 		public static readonly DependencyProperty ComparerProperty = DependencyProperty.RegisterAttached("Comparer", typeof(IComparer), typeof(ListViewCustomSort), new FrameworkPropertyMetadata(null, new PropertyChangedCallback(ListViewCustomSort.OnComparerChanged)));
-		private static readonly DependencyPropertyDescriptor ItemsSourceProperty = DependencyPropertyDescriptor.FromProperty(ItemsControl.ItemsSourceProperty, typeof(ListView));
+		/// <summary>
+		/// Bound to the list's own ItemsSource to follow its changes. Unlike a property descriptor's
+		/// handler, the binding lives on the list, so no static reference keeps the list alive.
+		/// </summary>
+		private static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.RegisterAttached("ItemsSource", typeof(object), typeof(ListViewCustomSort), new FrameworkPropertyMetadata(null, new PropertyChangedCallback(ListViewCustomSort.OnListViewItemsSourceChanged)));
 	}
 }

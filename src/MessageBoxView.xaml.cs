@@ -8,8 +8,8 @@ namespace CSM.Controls
         public MessageBoxView()
         {
             InitializeComponent();
-            // Gives the prompt box keyboard focus as soon as the view is created.
-            PromptTextBox.Focus();
+            // Gives the prompt box keyboard focus once the view is shown in its window.
+            Loaded += (sender, e) => PromptTextBox.Focus();
         }
     }
 }

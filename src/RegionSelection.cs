@@ -31,8 +31,8 @@ namespace CSM.Controls
         private Point _anchor;
         private Geometry _selectedGeometry;
         /// <summary>
-        /// Region is disposable. While the control is unloaded it is kept only as rectangles in
-        /// _selectedRegionRects.
+        /// Region is disposable. Unloading keeps it only as rectangles in _selectedRegionRects,
+        /// until the next load or a new SelectedRects.
         /// </summary>
         private Region _selectedRegion;
         private Rect[] _selectedRegionRects;
@@ -288,6 +288,8 @@ namespace CSM.Controls
             _selectedPath.Data = null;
             _selectedRegion.SafeDispose();
             _selectedRegion = null;
+            // Rectangles saved at unload are stale once the selection is replaced.
+            _selectedRegionRects = null;
         }
 
         private void UnionRect(Rect rect, bool update = true)
@@ -319,6 +321,7 @@ namespace CSM.Controls
 
                 _selectedGeometry = geometry;
                 Trace.Assert(isSingleMode || _selectedRegion == null);
+                _selectedRegion.SafeDispose();
                 _selectedRegion = new Region();
             }
             else

@@ -139,6 +139,10 @@ namespace CSM.Controls
         {
             base.OnMouseMove(e);
 
+            // With the left button up the press is over, also when the thumb never captured the
+            // mouse and so never lost capture.
+            if (e.LeftButton != MouseButtonState.Pressed)
+                IsMouseIn = false;
             if (Thumb == null || !IsMouseIn)
                 return;
             if (Equals(e.OriginalSource, Thumb))

@@ -24,9 +24,10 @@ namespace CSM.Controls
 
 		/// <summary>
 		/// 24-hour hour, 0 to 23, that Value is rebuilt from. Hours holds only the displayed hour,
-		/// which is 1 to 12 in 12-hour mode, so key handlers update this field and not Hours.
+		/// which is 1 to 12 in 12-hour mode, so key handlers update this field and not Hours. It
+		/// starts at the hour of Value's default, since the change callback does not run for it.
 		/// </summary>
-		private int _hours;
+		private int _hours = 12;
 
 		public static readonly DependencyProperty HoursProperty = DependencyProperty.Register(
 			"Hours", typeof( int ), typeof( TimeControl ),

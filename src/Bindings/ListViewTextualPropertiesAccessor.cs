@@ -35,8 +35,6 @@ namespace CSM.Controls.Bindings
         public ListViewTextualPropertiesAccessor(ListView listView)
         {
             _listView = listView;
-            // The list's View must be null or a GridView; any other view makes the observer's cast
-            // throw InvalidCastException.
             _columnObserver = new ListViewColumnObserver(_listView);
             _columnObserver.ColumnsChanged += OnColumnsChanged;
             _converter = new TextualPropertyConverter(_listView);
@@ -103,6 +101,14 @@ namespace CSM.Controls.Bindings
                 {
                     if (!ListViewColumnObserver.IsColumnVisible(column))
                     {
+                        continue;
+                    }
+
+                    // A display-member binding is what the cell shows, and such a column has no
+                    // template to read.
+                    if (column.DisplayMemberBinding is Binding displayMemberBinding)
+                    {
+                        bindings.Add(displayMemberBinding);
                         continue;
                     }
 
@@ -190,7 +196,7 @@ namespace CSM.Controls.Bindings
 
                 // Adding the existing columns raises ColumnsChanged before the owner has
                 // subscribed; nothing is cached yet, so nothing is lost.
-                SetGridView((GridView)_listView.View);
+                SetGridView(_listView.View as GridView);
             }
 
             public static bool IsColumnVisible(GridViewColumn column)
@@ -356,7 +362,7 @@ namespace CSM.Controls.Bindings
 
             private void OnListViewViewChanged(object sender, EventArgs e)
             {
-                SetGridView((GridView)_listView.View);
+                SetGridView(_listView.View as GridView);
             }
 
             #endregion

@@ -167,19 +167,20 @@ namespace CSM.Controls.Helpers
 				Trace.Assert(false);
 				return propNames;
 			}
-			var cps = VisualTreeHelperEx.FindAllChildren<ContentPresenter>(gvrp, false);
+			// One cell a column: a TextBlock for a display-member binding, else a ContentPresenter.
+			var cps = VisualTreeHelperEx.FindAllChildren<FrameworkElement>(gvrp, false);
 
 			Trace.Assert(cps.Count == _gridView.Columns.Count);
 			int cols = _gridView.Columns.Count;
 			for (int i = 0; i < cols; ++i)
 			{
-				// Presenters are assumed to follow column order.
-				Binding binding = FindBinding(cps[i]);
+				// Cells are assumed to follow column order.
+				Binding binding = _gridView.Columns[i].DisplayMemberBinding as Binding ?? FindBinding(cps[i]);
 
 				if (binding != null)
 				{
 					propNames.Add(binding.Path.Path);
-					headers.Add(_gridView.Columns[i].Header.ToString());
+					headers.Add(Convert.ToString(_gridView.Columns[i].Header));
 				}
 			}
 			return propNames;
@@ -219,7 +220,8 @@ namespace CSM.Controls.Helpers
 
 			if (index != null)
 			{
-				obj = info.GetValue(obj, new object[] { index });
+				// The path holds the index as text; the indexer may take an int, as a list's does.
+				obj = info.GetValue(obj, new object[] { Convert.ChangeType(index, info.GetIndexParameters()[0].ParameterType) });
 			}
 			else
 			{

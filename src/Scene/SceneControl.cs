@@ -301,6 +301,7 @@ namespace CSM.Controls.Scene
             _overlay.DragOver -= OnOverlayDragDropEvent;
             _overlay.Drop -= OnOverlayDragDropEvent;
 
+            _overlay.PreviewKeyDown -= OnPreviewKeyDown;
             _overlay.PreviewKeyUp -= OnPreviewKeyUp;
             
             // Bindings are cleared before Close so the closed window no longer tracks this

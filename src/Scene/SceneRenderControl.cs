@@ -240,15 +240,16 @@ namespace CSM.Controls.Scene
             }
 
             // Before loading, nothing draws the window, so the erase fills it with the cached
-            // background-colour brush.
+            // background-colour brush, on the device context the message carries in wParam.
             if (msg == NativeMethods.WM_ERASEBKGND)
             {
-                NativeMethods.PAINTSTRUCT ps;
-                NativeMethods.BeginPaint(hwnd, out ps);
+                NativeMethods.RECT rect;
+                NativeMethods.GetClientRect(hwnd, out rect);
 
-                NativeMethods.FillRect(ps.hdc, ref ps.rcPaint, GetNativeBackgroundBrush());
+                NativeMethods.FillRect(wParam, ref rect, GetNativeBackgroundBrush());
 
-                NativeMethods.EndPaint(hwnd, ref ps);
+                // Nonzero tells Windows the background was erased.
+                res = (IntPtr)1;
                 handled = true;
             }
 
