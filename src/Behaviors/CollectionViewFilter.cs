@@ -47,6 +47,7 @@ namespace CSM.Controls.Behaviors {
 
 			Control = itemsControl;
 			Control.Loaded += OnItemsControlLoaded;
+			Control.Unloaded += OnItemsControlUnloaded;
 
 			// We are listening for property changes because there is no CLR event indicates changes of ItemsSource.
 			TypeDescriptor.GetProperties(Control.GetType())["ItemsSource"].AddValueChanged(
@@ -68,6 +69,7 @@ namespace CSM.Controls.Behaviors {
 			OnDetaching();
 
 			Control.Loaded -= OnItemsControlLoaded;
+			Control.Unloaded -= OnItemsControlUnloaded;
 			TypeDescriptor.GetProperties(Control.GetType())["ItemsSource"].RemoveValueChanged(
 				Control, OnItemsControlItemsSourceChanged);
 			Control = null;
@@ -134,9 +136,25 @@ namespace CSM.Controls.Behaviors {
 			OnItemsControlItemsSourceChanged();
 		}
 
+		/// <summary>
+		/// Takes the ItemsSource hook again after Unloaded dropped it; removing first keeps it
+		/// single when Attach already took it.
+		/// </summary>
 		private void OnItemsControlLoaded(object sender, RoutedEventArgs e) {
 			Ralsavel.Diagnostics.Trace.Assert(Control == sender);
+			var itemsSource = TypeDescriptor.GetProperties(Control.GetType())["ItemsSource"];
+			itemsSource.RemoveValueChanged(Control, OnItemsControlItemsSourceChanged);
+			itemsSource.AddValueChanged(Control, OnItemsControlItemsSourceChanged);
 			OnItemsControlLoaded();
+		}
+
+		/// <summary>
+		/// The property descriptor holds the control strongly while hooked, so an unloaded control,
+		/// such as one in a closed window, is let go; Loaded hooks it again.
+		/// </summary>
+		private void OnItemsControlUnloaded(object sender, RoutedEventArgs e) {
+			TypeDescriptor.GetProperties(Control.GetType())["ItemsSource"].RemoveValueChanged(
+				Control, OnItemsControlItemsSourceChanged);
 		}
 
 		private void OnItemsControlItemsSourceChanged() {

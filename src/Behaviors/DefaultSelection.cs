@@ -24,7 +24,8 @@ namespace CSM.Controls.Behaviors {
 
 		/// <summary>
 		/// Non-selectors are ignored; the handler is added whenever a non-null item is set, so
-		/// replacing one non-null item with another adds it again.
+		/// replacing one non-null item with another adds it again. An empty selection takes the
+		/// item at once.
 		/// </summary>
 		private static void OnItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
 			var selector = d as Selector;
@@ -38,6 +39,7 @@ namespace CSM.Controls.Behaviors {
 				}
 			} else {
 				selector.SelectionChanged += OnAttachedObjectSelectionChanged;
+				UpdateSelection(selector);
 			}
 		}
 

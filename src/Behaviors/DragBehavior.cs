@@ -139,8 +139,10 @@ namespace CSM.Controls.Behaviors
                 return;
             }
 
-            // Blocks until the drag operation ends.
+            // Blocks until the drag operation ends. The press is then spent, since its release
+            // may have happened elsewhere.
             DragDrop.DoDragDrop(AssociatedObject, dragSource, DragDropEffects.All);
+            _click = null;
         }
     }
 }

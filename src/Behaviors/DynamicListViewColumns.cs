@@ -79,6 +79,8 @@ namespace CSM.Controls.Behaviors
 		{
 			AssociatedObject.Loaded -= OnAssociatedObjectLoaded;
 			AssociatedObject.Unloaded -= OnAssociatedObjectUnloaded;
+			// As on Unloaded: the source is unhooked and the columns added here are removed.
+			ReleaseColumnsSource();
 			base.OnDetaching();
 		}
 
@@ -187,12 +189,12 @@ namespace CSM.Controls.Behaviors
 		}
 
 		/// <summary>
-		/// Before Loaded the value is only stored, and the Loaded handler picks it up, so columns
-		/// are never built on an unloaded ListView.
+		/// Before Loaded, or before the behavior is attached, the value is only stored, and the
+		/// Loaded handler picks it up, so columns are never built on an unloaded ListView.
 		/// </summary>
 		private void OnColumnsSourceChanged(DependencyPropertyChangedEventArgs e)
 		{
-			if (!AssociatedObject.IsLoaded)
+			if (AssociatedObject == null || !AssociatedObject.IsLoaded)
 				return;
 
 			LoadColumnsSource();
@@ -208,8 +210,8 @@ namespace CSM.Controls.Behaviors
 		}
 
 		/// <summary>
-		/// Only single-item Add and Remove are mirrored, plus Reset; Move, Replace and multi-item
-		/// changes throw.
+		/// Only single-item Add at the end and Remove are mirrored, plus Reset; an insert before the
+		/// end, Move, Replace and multi-item changes throw.
 		/// </summary>
 		private void OnColumnsSourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
 		{
@@ -222,11 +224,11 @@ namespace CSM.Controls.Behaviors
 					if (e.NewItems.Count != 1)
 						throw new InvalidOperationException();
 
-					if (e.NewStartingIndex == _columnsSource.Count() + 1)
+					// The source already holds the new item, so the last index is Count() - 1.
+					if (e.NewStartingIndex != _columnsSource.Count() - 1)
 						throw new NotImplementedException();
 
-					// The new column is always appended to the end, whatever NewStartingIndex
-					// says.
+					// The new column is appended to the end, as the item was.
 					AddDynamicColumn(e.NewItems[0]);
 					break;
 				case NotifyCollectionChangedAction.Remove:

@@ -56,6 +56,9 @@ namespace CSM.Controls.Behaviors
 
 		protected override void OnDetaching()
 		{
+			// A pending tick would find no element, so the window is ended here.
+			if (_timer.IsEnabled)
+				OnTimerTick(_timer, EventArgs.Empty);
 			AssociatedObject.PreviewMouseDown -= OnPreviewMouseDown;
 			base.OnDetaching();
 		}

@@ -65,6 +65,12 @@ namespace CSM.Controls.Behaviors
 
         private void OnPreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
+            // Only the left button presses a button, as without this behavior.
+            if (e.ChangedButton != MouseButton.Left)
+            {
+                return;
+            }
+
             // Disabled buttons still get the preview event, so they are filtered here.
             if (!((ButtonBase)sender).IsEnabled)
             {
@@ -124,9 +130,10 @@ namespace CSM.Controls.Behaviors
                 private UncheckOnMouseRelease(ToggleButton button)
                 {
                     // Without capture the release could happen over another element and never
-                    // reach this button, so nothing is hooked.
+                    // reach this button, so nothing is hooked and the button is unchecked at once.
                     if (!Mouse.Capture(button))
                     {
+                        button.IsChecked = false;
                         return;
                     }
 

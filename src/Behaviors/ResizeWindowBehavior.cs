@@ -64,6 +64,10 @@ namespace CSM.Controls.Behaviors
 
             _children.Clear();
 
+            // A later attach makes a new target, so this one's hook is removed.
+            _target?.RemoveHook(WindowProc);
+            _target = null;
+
             base.OnDetaching();
         }
 
@@ -100,7 +104,8 @@ namespace CSM.Controls.Behaviors
 
         private void OnResizeControlMouseDown(object sender, MouseButtonEventArgs e)
         {
-            if (TargetWindow.Maximized)
+            // Only a left-button drag resizes, as on the window's own frame.
+            if (e.ChangedButton != MouseButton.Left || TargetWindow.Maximized)
             {
                 return;
             }
@@ -183,6 +188,11 @@ namespace CSM.Controls.Behaviors
             public void AddHook(HwndSourceHook hook)
             {
                 _hwndSource.AddHook(hook);
+            }
+
+            public void RemoveHook(HwndSourceHook hook)
+            {
+                _hwndSource.RemoveHook(hook);
             }
 
             public bool Maximized => _window.WindowState == WindowState.Maximized;
