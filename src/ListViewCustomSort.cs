@@ -26,16 +26,18 @@ namespace CSM.Controls
 			{
 				Trace.Assert(e.OldValue != null, null);
 				// A change to null means a comparer was set before, so the binding exists to
-				// remove.
+				// remove. Clearing it runs OnListViewItemsSourceChanged, which now reads no
+				// comparer and removes the sort.
 				BindingOperations.ClearBinding(d, ListViewCustomSort.ItemsSourceProperty);
-				ListViewCustomSort.SetListViewComparer(d, null);
 				return;
 			}
 			// Hook ItemsSource only on the first non-null comparer, so swapping comparers never
-			// adds a second binding.
+			// adds a second binding. The binding's first value runs OnListViewItemsSourceChanged,
+			// which applies the comparer, so it is not applied a second time here.
 			if (e.OldValue == null)
 			{
 				BindingOperations.SetBinding(d, ListViewCustomSort.ItemsSourceProperty, new Binding("ItemsSource") { Source = d });
+				return;
 			}
 			ListViewCustomSort.SetListViewComparer(d, (IComparer)e.NewValue);
 		}
