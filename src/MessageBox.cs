@@ -22,7 +22,7 @@ namespace CSM.Controls
         public static MessageBoxResult Show(object owner, string message, string caption, MessageBoxButton buttons,
             MessageBoxImage image, string description = null)
         {
-            return Show(owner, message, caption, buttons, image, description, (PromptHandler) null);
+            return Show(owner, message, caption, buttons, image, description, null);
         }
 
         public static MessageBoxResult Show(object owner, string message, string caption, MessageBoxButton buttons,

@@ -16,7 +16,7 @@ namespace CSM.Controls.Behaviors
 			DependencyProperty.Register("Command",
 			                            typeof (ICommand),
 			                            typeof (ListBoxItemBehavior<T>),
-			                            new FrameworkPropertyMetadata((PropertyChangedCallback) null));
+			                            new FrameworkPropertyMetadata(null));
 
 		public ICommand Command
 		{

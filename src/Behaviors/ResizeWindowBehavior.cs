@@ -121,7 +121,7 @@ namespace CSM.Controls.Behaviors
         private static IntPtr WindowProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
         {
             // The sizing loop has ended, so the cursor override set on mouse down is removed.
-            if (msg == (int)NativeMethods.WM_EXITSIZEMOVE)
+            if (msg == NativeMethods.WM_EXITSIZEMOVE)
             {
                 Mouse.OverrideCursor = null;
             }
@@ -134,7 +134,7 @@ namespace CSM.Controls.Behaviors
             // SC_SIZE plus a direction starts a resize from that edge or corner, so
             // ResizeDirection values must match those offsets. SendMessage returns only when the
             // resize has ended.
-            NativeMethods.SendMessage(TargetWindow.Handle, (int)NativeMethods.WM_SYSCOMMAND,
+            NativeMethods.SendMessage(TargetWindow.Handle, NativeMethods.WM_SYSCOMMAND,
                 (IntPtr)(NativeMethods.SC_SIZE + (int)direction), IntPtr.Zero);
         }
 

@@ -4,11 +4,10 @@ namespace CSM.Controls.Common
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Data;
-    using System.Windows.Markup;
 
     using CSM.Common;
 
-    public partial class WeekDaysSelector : UserControl, IComponentConnector
+    public partial class WeekDaysSelector : UserControl
     {
         #region Constructors and Destructors
 
@@ -63,7 +62,7 @@ namespace CSM.Controls.Common
 
             // True if any bit of the parameter is set, so a multi-day parameter counts as checked
             // when one day matches.
-            return (day & this.target) == DaysOfWeek.NoDays ? false : true;
+            return (day & this.target) != DaysOfWeek.NoDays;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

@@ -13,7 +13,6 @@ namespace CSM.Controls.Scene
     using CSM.Controls.Behaviors;
     using CSM.Controls.Windows;
     using Microsoft.Win32;
-    using Windows;
     using Binding = System.Windows.Data.Binding;
 
     /// <summary>
