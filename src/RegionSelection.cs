@@ -95,7 +95,7 @@ namespace CSM.Controls
                 "SelectionBrush",
                 typeof(Brush),
                 typeof(RegionSelection),
-                new FrameworkPropertyMetadata(new SolidColorBrush(Color.FromArgb(255, 255, 0, 0)), OnSelectionBrushChanged));
+                new FrameworkPropertyMetadata(new SolidColorBrush(Colors.Red), OnSelectionBrushChanged));
 
         #endregion
 

@@ -46,7 +46,7 @@ namespace CSM.Controls
             HoverBrushProperty =
                 DependencyProperty.Register("HoverBrush",
                     typeof(SolidColorBrush), typeof(StickySlider),
-                        new FrameworkPropertyMetadata(new SolidColorBrush(Color.FromArgb(255, 255, 255, 255)),
+                        new FrameworkPropertyMetadata(new SolidColorBrush(Colors.White),
                             FrameworkPropertyMetadataOptions.AffectsRender));
         }
 

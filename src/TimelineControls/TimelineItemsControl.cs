@@ -115,7 +115,7 @@ namespace CSM.Controls.TimelineControls
             "BookmarkPenBrush",
             typeof(Brush),
             typeof(TimelineItemsControl),
-            new FrameworkPropertyMetadata(new SolidColorBrush(Color.FromRgb(255, 255, 255)),
+            new FrameworkPropertyMetadata(new SolidColorBrush(Colors.White),
                                           FrameworkPropertyMetadataOptions.AffectsRender));
 
         public static readonly DependencyProperty VideoItemBrushProperty = DependencyProperty.Register(
@@ -138,7 +138,7 @@ namespace CSM.Controls.TimelineControls
             "MotionItemBrush",
             typeof(Brush),
             typeof(TimelineItemsControl),
-            new FrameworkPropertyMetadata(new SolidColorBrush(Color.FromRgb(0, 255, 255)),
+            new FrameworkPropertyMetadata(new SolidColorBrush(Colors.Cyan),
                                           FrameworkPropertyMetadataOptions.AffectsRender,
                                           OnMotionItemBrushChanged));
 
@@ -154,7 +154,7 @@ namespace CSM.Controls.TimelineControls
             "VcaItemBrush",
             typeof(Brush),
             typeof(TimelineItemsControl),
-            new FrameworkPropertyMetadata(new SolidColorBrush(Color.FromRgb(255, 255, 255)),
+            new FrameworkPropertyMetadata(new SolidColorBrush(Colors.White),
                                           FrameworkPropertyMetadataOptions.AffectsRender,
                                           OnVcaItemBrushChanged));
 
@@ -162,7 +162,7 @@ namespace CSM.Controls.TimelineControls
             "EventHighlightingBrush",
             typeof(Brush),
             typeof(TimelineItemsControl),
-            new FrameworkPropertyMetadata(new SolidColorBrush(Color.FromRgb(255, 0, 0)),
+            new FrameworkPropertyMetadata(new SolidColorBrush(Colors.Red),
                                           FrameworkPropertyMetadataOptions.AffectsRender,
                                           OnEventHighlightingBrushChanged));
 
@@ -178,7 +178,7 @@ namespace CSM.Controls.TimelineControls
             typeof(Brush),
             typeof(TimelineItemsControl),
             new FrameworkPropertyMetadata(
-                new SolidColorBrush(Color.FromArgb(255, 255, 255, 255)),
+                new SolidColorBrush(Colors.White),
                 FrameworkPropertyMetadataOptions.AffectsRender));
 
         public static readonly DependencyProperty IsHighlightedProperty = DependencyProperty.Register(
@@ -266,9 +266,9 @@ namespace CSM.Controls.TimelineControls
             DefaultItemTypeVisualStyles = new Dictionary<TimelineItemType, ItemTypeVisualStyle>
                 {
                     { TimelineItemType.Video, new ItemTypeVisualStyle(3, Color.FromRgb(204, 204, 204)) },
-                    { TimelineItemType.Motion, new ItemTypeVisualStyle(9, Color.FromRgb(0, 255, 255), 0.65) },
+                    { TimelineItemType.Motion, new ItemTypeVisualStyle(9, Colors.Cyan, 0.65) },
                     { TimelineItemType.Audio, new ItemTypeVisualStyle(15, Color.FromRgb(0, 109, 255), 0.65) },
-                    { TimelineItemType.Vca, new ItemTypeVisualStyle(21, Color.FromRgb(255, 255, 255), 0.65) },
+                    { TimelineItemType.Vca, new ItemTypeVisualStyle(21, Colors.White, 0.65) },
                     { TimelineItemType.ExternalData, new ItemTypeVisualStyle(27, Color.FromRgb(0, 84, 71)) },
                     { TimelineItemType.EventHighlighting, new ItemTypeVisualStyle(27, Colors.Red, 0.65) },
                 };
@@ -1040,7 +1040,7 @@ namespace CSM.Controls.TimelineControls
             {
                 BookmarkGeometry = Geometry.Parse("F1 M 14.000,16.000 L 8.000,11.000 L 2.000,16.000 L 2.000,1.000 L 14.000,1.000 L 14.000,16.000 Z");
                 Width = 16;
-                BookmarkPen = new Pen(new SolidColorBrush(Color.FromRgb(255, 255, 255)), 1);
+                BookmarkPen = new Pen(new SolidColorBrush(Colors.White), 1);
                 // The shared geometry and pen are frozen so one instance serves every bookmark
                 // glyph.
                 BookmarkGeometry.Freeze();
