@@ -26,9 +26,9 @@ namespace CSM.Controls
                 return;
             }
 
-            if (visualAdded is FrameworkElement frmwkelem)
+            if (visualAdded is FrameworkElement element)
             {
-                frmwkelem.Margin = new Thickness();
+                element.Margin = new Thickness();
             }
         }
     }

@@ -36,7 +36,7 @@ namespace CSM.Controls
         /// Set while the parts are being written from Value. Without it, the part callbacks would
         /// write Value again in a loop.
         /// </summary>
-        private bool _updaingPickedParts;
+        private bool _updatingPickedParts;
 
         static DateTimePickerLight()
         {
@@ -148,7 +148,7 @@ namespace CSM.Controls
             {
                 // The finally block clears the flag even if the conversion throws, so later part
                 // edits still reach Value.
-                _updaingPickedParts = true;
+                _updatingPickedParts = true;
 
                 date = TimeZone.ToLocal(date);
 
@@ -158,7 +158,7 @@ namespace CSM.Controls
             }
             finally
             {
-                _updaingPickedParts = false;
+                _updatingPickedParts = false;
             }
         }
 
@@ -176,7 +176,7 @@ namespace CSM.Controls
 
         private void PickedDateChangedCallback(DependencyPropertyChangedEventArgs e)
         {
-            if (_updaingPickedParts)
+            if (_updatingPickedParts)
                 return;
             var timeZone    = TimeZone;
             var value       = Value;
@@ -192,7 +192,7 @@ namespace CSM.Controls
 
         private void PickedTimeChangedCallback(DependencyPropertyChangedEventArgs e)
         {
-            if (_updaingPickedParts)
+            if (_updatingPickedParts)
                 return;
             var timeZone   = TimeZone;
             var value      = Value;

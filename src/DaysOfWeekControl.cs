@@ -82,14 +82,14 @@ namespace CSM.Controls
         {
             // In-place changes are only seen when the list raises CollectionChanged. A plain IList
             // refreshes the checkboxes only when the whole property is replaced.
-            if (e.OldValue is INotifyCollectionChanged observable)
+            if (e.OldValue is INotifyCollectionChanged oldDays)
             {
-                observable.CollectionChanged -= OnSelectedDaysCollectionChanged;
+                oldDays.CollectionChanged -= OnSelectedDaysCollectionChanged;
             }
 
-            if (e.NewValue is INotifyCollectionChanged observable2)
+            if (e.NewValue is INotifyCollectionChanged newDays)
             {
-                observable2.CollectionChanged += OnSelectedDaysCollectionChanged;
+                newDays.CollectionChanged += OnSelectedDaysCollectionChanged;
             }
 
             UpdateControls();

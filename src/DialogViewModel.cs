@@ -52,9 +52,9 @@ namespace CSM.Controls
 			onLoaded = (sender, eArgs) =>
 			{
 				// A DataContext that is not a DialogViewModel leaves DialogWindow unset.
-				var view = ((Window)sender).DataContext as DialogViewModel;
-				if (view != null)
-					view.DialogWindow = window;
+				var viewModel = ((Window)sender).DataContext as DialogViewModel;
+				if (viewModel != null)
+					viewModel.DialogWindow = window;
 
 				// remove the handler
 				window.Loaded -= onLoaded;

@@ -68,12 +68,12 @@ namespace CSM.Controls
 			var rect = new Rect();
 			var center = new Point(size.Width / 2, size.Height / 2);
 			var aspectRatio = this.AspectRatio;
-			var height = size.Height * aspectRatio;
-			if (height < size.Width)
+			var width = size.Height * aspectRatio;
+			if (width < size.Width)
 			{
-				rect.X = center.X - height / 2;
+				rect.X = center.X - width / 2;
 				rect.Y = 0;
-				rect.Width = height;
+				rect.Width = width;
 				rect.Height = size.Height;
 			}
 			else

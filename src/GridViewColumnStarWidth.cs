@@ -147,9 +147,9 @@ namespace CSM.Controls
 			if (autoColumns.Count == 0) 
 				return listViewWidth;
 			
-			var autoColumWidth = remainingSpace / autoColumns.Count;
+			var autoColumnWidth = remainingSpace / autoColumns.Count;
 			foreach(var column in autoColumns)
-				column.Width = autoColumWidth;
+				column.Width = autoColumnWidth;
 
 			return listViewWidth;
 		}

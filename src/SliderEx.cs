@@ -95,16 +95,16 @@ namespace CSM.Controls
             // thumb holding this handler, and the handler is attached twice when the thumb is the
             // same.
             if (Thumb != null)
-                Thumb.LostMouseCapture -= _thumb_LostMouseCapture;
+                Thumb.LostMouseCapture -= OnThumbLostMouseCapture;
 
-            var part_Track = (Track) GetTemplateChild("PART_Track");
-            // A template without PART_Track leaves part_Track null, and the next line then throws.
+            var track = (Track) GetTemplateChild("PART_Track");
+            // A template without PART_Track leaves track null, and the next line then throws.
             // A PART_Track that is not a Track fails the cast.
-            Trace.Assert(part_Track != null);
-            Thumb = part_Track.Thumb;
+            Trace.Assert(track != null);
+            Thumb = track.Thumb;
 
             // Losing capture ends the press tracked by IsMouseIn, so forwarding stops.
-            Thumb.LostMouseCapture += _thumb_LostMouseCapture;
+            Thumb.LostMouseCapture += OnThumbLostMouseCapture;
         }
 
         protected override void OnPreviewMouseLeftButtonDown(MouseButtonEventArgs e)
@@ -162,7 +162,7 @@ namespace CSM.Controls
 
         #region Private handlers
 
-        private void _thumb_LostMouseCapture(object sender, MouseEventArgs e)
+        private void OnThumbLostMouseCapture(object sender, MouseEventArgs e)
         {
             IsMouseIn = false;
         }

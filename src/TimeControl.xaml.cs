@@ -74,9 +74,9 @@ namespace CSM.Controls
 			{
 				try
 				{
-					var dkey = (int)keysConverter.ConvertFromString( AmText.ToUpper().Substring( 0, 1 ) );
+					var virtualKey = (int)keysConverter.ConvertFromString( AmText.ToUpper().Substring( 0, 1 ) );
 
-					_amKey = KeyInterop.KeyFromVirtualKey( dkey );
+					_amKey = KeyInterop.KeyFromVirtualKey( virtualKey );
 				}
 				catch
 				{
@@ -87,9 +87,9 @@ namespace CSM.Controls
 			{
 				try
 				{
-					var dkey = (int)keysConverter.ConvertFromString( PmText.ToUpper().Substring( 0, 1 ) );
+					var virtualKey = (int)keysConverter.ConvertFromString( PmText.ToUpper().Substring( 0, 1 ) );
 
-					_pmKey = KeyInterop.KeyFromVirtualKey( dkey );
+					_pmKey = KeyInterop.KeyFromVirtualKey( virtualKey );
 				}
 				catch
 				{

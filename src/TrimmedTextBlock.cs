@@ -28,8 +28,8 @@ namespace CSM.Controls
     protected override void OnInitialized(EventArgs e)
     {
       // Binds the tooltip to this block's own Text so it always shows the current full text.
-      var b = new Binding { Path = new PropertyPath(TextProperty), Source = this };
-      SetBinding(ToolTipProperty, b);
+      var binding = new Binding { Path = new PropertyPath(TextProperty), Source = this };
+      SetBinding(ToolTipProperty, binding);
       base.OnInitialized(e);
     }
 
@@ -39,7 +39,7 @@ namespace CSM.Controls
     /// <param name="e">Tool Tip Event Args</param>
     protected override void OnToolTipOpening(ToolTipEventArgs e)
     {
-      var s = new FormattedText(
+      var formattedText = new FormattedText(
         Text,
         CultureInfo.CurrentCulture,
         FlowDirection,
@@ -50,10 +50,10 @@ namespace CSM.Controls
       // Compares the unwrapped text width against the space left inside the padding; for example,
       // 180 wide text in a 200 wide block with 15 padding each side leaves 170, so it counts as
       // cut off.
-      var b = s.Width > ActualWidth - Padding.Left - Padding.Right;
+      var isTrimmed = formattedText.Width > ActualWidth - Padding.Left - Padding.Right;
       // Marking the event handled stops the tooltip from opening, so it shows only when the text
       // overflows.
-      e.Handled = !b;
+      e.Handled = !isTrimmed;
     }
   }
 }

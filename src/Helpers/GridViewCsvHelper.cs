@@ -28,8 +28,8 @@ namespace CSM.Controls.Helpers
 		/// </summary>
 		public static void ExportToCsv(ListView source, string filename, string separator = ",", bool showHeader = false)
 		{
-			var gvc = new GridViewCsvHelper(source, separator, showHeader);
-			gvc.ExportToCsv(filename);
+			var helper = new GridViewCsvHelper(source, separator, showHeader);
+			helper.ExportToCsv(filename);
 		}
 
 		// if needed, can be made public
@@ -118,8 +118,8 @@ namespace CSM.Controls.Helpers
 
 		private static Binding FindBinding(DependencyObject d)
 		{
-			int childsCount = VisualTreeHelper.GetChildrenCount(d);
-			for (int i = 0; i < childsCount; i++)
+			int childCount = VisualTreeHelper.GetChildrenCount(d);
+			for (int i = 0; i < childCount; i++)
 			{
 				var child = VisualTreeHelper.GetChild(d, i);
 
@@ -161,21 +161,21 @@ namespace CSM.Controls.Helpers
 				return propNames;
 			}
 
-			GridViewRowPresenter gvrp = item.FindChild<GridViewRowPresenter>();
-			if (gvrp == null)
+			GridViewRowPresenter rowPresenter = item.FindChild<GridViewRowPresenter>();
+			if (rowPresenter == null)
 			{
 				Trace.Assert(false);
 				return propNames;
 			}
 			// One cell a column: a TextBlock for a display-member binding, else a ContentPresenter.
-			var cps = VisualTreeHelperEx.FindAllChildren<FrameworkElement>(gvrp, false);
+			var cells = VisualTreeHelperEx.FindAllChildren<FrameworkElement>(rowPresenter, false);
 
-			Trace.Assert(cps.Count == _gridView.Columns.Count);
+			Trace.Assert(cells.Count == _gridView.Columns.Count);
 			int cols = _gridView.Columns.Count;
 			for (int i = 0; i < cols; ++i)
 			{
 				// Cells are assumed to follow column order.
-				Binding binding = _gridView.Columns[i].DisplayMemberBinding as Binding ?? FindBinding(cps[i]);
+				Binding binding = _gridView.Columns[i].DisplayMemberBinding as Binding ?? FindBinding(cells[i]);
 
 				if (binding != null)
 				{
@@ -238,9 +238,9 @@ namespace CSM.Controls.Helpers
 		private static Object GetPropValue(Object obj, String name)
 		{
 			String[] parts = name.Split('.');
-			foreach (string filedname in parts)
+			foreach (string fieldName in parts)
 			{
-				String theProp = filedname;
+				String theProp = fieldName;
 				String index = RemovePropIndex(ref theProp);
 				if (!GetPropValue(ref obj, theProp) || obj == null)
 				{

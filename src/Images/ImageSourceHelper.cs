@@ -4,8 +4,8 @@ using System.IO;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using PixelFormat = System.Drawing.Imaging.PixelFormat;
-using WPFBitmap = System.Drawing.Bitmap;
-using WPFRectangle = System.Drawing.Rectangle;
+using Bitmap = System.Drawing.Bitmap;
+using Rectangle = System.Drawing.Rectangle;
 
 namespace CSM.Controls.Images
 {
@@ -35,7 +35,7 @@ namespace CSM.Controls.Images
         /// This is used to convert a 32bpp ARGB Bitmap into a
         /// BitmapSource object in order to display it on the WPF UI
         /// </remarks>
-        public static ImageSource FromBitmap(WPFBitmap bitmap)
+        public static ImageSource FromBitmap(Bitmap bitmap)
         {
             if (bitmap == null)
             {
@@ -49,7 +49,7 @@ namespace CSM.Controls.Images
                 throw new ArgumentException("bitmap has invalid pixel format");
             }
 
-            var bounds = new WPFRectangle(0, 0, bitmap.Width, bitmap.Height);
+            var bounds = new Rectangle(0, 0, bitmap.Width, bitmap.Height);
             var data = bitmap.LockBits(bounds, ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
             try
             {

@@ -413,9 +413,9 @@ namespace CSM.Controls.Scene
         /// </summary>
         private void OnOverlayLayoutUpdated(object sender, EventArgs e)
         {
-            foreach(var kj in _renderSources)
+            foreach(var entry in _renderSources)
             {
-                kj.Value.Position = GetViewPortPosition(kj.Key);
+                entry.Value.Position = GetViewPortPosition(entry.Key);
             }
         }
 
@@ -479,14 +479,14 @@ namespace CSM.Controls.Scene
             SceneViewPortControl sender, 
             ViewPortRendering.ViewPortSource source)
         {
-            var control = _renderSources.TryGetOrNull(sender);
+            var oldRenderSource = _renderSources.TryGetOrNull(sender);
             
-            var currentSource = control?.Source;
+            var currentSource = oldRenderSource?.Source;
             if (source == currentSource)
                 return;
 
-            if (control != null)
-                _render.RemoveRenderSource(control);
+            if (oldRenderSource != null)
+                _render.RemoveRenderSource(oldRenderSource);
             
             if (_renderSources.Remove(sender))
             {
@@ -513,14 +513,14 @@ namespace CSM.Controls.Scene
             viewPort.Unloaded -= OnSceneViewPortUnloaded;
             viewPort.SizeChanged -= OnSceneViewPortSizeChanged;
 
-            var control = _renderSources.TryGetOrNull(viewPort);
-            if (control == null)
+            var renderSource = _renderSources.TryGetOrNull(viewPort);
+            if (renderSource == null)
             {
                 Ralsavel.Diagnostics.Trace.Assert(false);
                 return;
             }
             
-            _render.RemoveRenderSource(control);
+            _render.RemoveRenderSource(renderSource);
             _renderSources.Remove(viewPort);
         }
 

@@ -192,13 +192,13 @@ namespace CSM.Controls.Scene
                 return false;
             }
 
-            object t = id;
-            if (!command.CanExecute(t))
+            object parameter = id;
+            if (!command.CanExecute(parameter))
             {
                 return false;
             }
 
-            command.Execute(t);
+            command.Execute(parameter);
             return true;
         }
 
@@ -217,13 +217,13 @@ namespace CSM.Controls.Scene
                 return false;
             }
 
-            object t = posTime;
-            if (!command.CanExecute(t))
+            object parameter = posTime;
+            if (!command.CanExecute(parameter))
             {
                 return false;
             }
 
-            command.Execute(t);
+            command.Execute(parameter);
             return true;
         }
 
@@ -300,13 +300,13 @@ namespace CSM.Controls.Scene
                 return;
             }
 
-            object t = posTime;
-            if (!command.CanExecute(t))
+            object parameter = posTime;
+            if (!command.CanExecute(parameter))
             {
                 return;
             }
 
-            command.Execute(t);
+            command.Execute(parameter);
         }
 
         private void OnShowMillisecondsChanged(DependencyPropertyChangedEventArgs e)

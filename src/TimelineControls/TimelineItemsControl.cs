@@ -617,8 +617,8 @@ namespace CSM.Controls.TimelineControls
                 // px is 3 s/px, giving 9 s. 60 s over 1200 px gives 0.15 s, which is raised to 1
                 // s. OnRender returns before this point for widths under 0.000001, so the width
                 // here is positive.
-                var p = (length.TotalSeconds/renderSize.Width)*3;
-                return TimeSpan.FromSeconds(p > 1 ? p : 1);
+                var seconds = (length.TotalSeconds/renderSize.Width)*3;
+                return TimeSpan.FromSeconds(seconds > 1 ? seconds : 1);
             }
             catch (Exception e)
             {
@@ -663,29 +663,29 @@ namespace CSM.Controls.TimelineControls
 
                 double y = renderSize.Height/2 - style.Height/2;
 
-                bool popn = false;
+                bool opacityPushed = false;
                 // Opacity is pushed only for translucent styles, so the Pop below is conditional
                 // on the same flag. Every push must be matched, or later drawing in this frame
                 // inherits the opacity.
                 if(style.Opacity < 0.999) {
-                    popn = true;
+                    opacityPushed = true;
                     dc.PushOpacity(style.Opacity);
                 }
 
                 var aggregatedRect = Rect.Empty;
-                foreach (var intv in provider.GetIntervals(itemType, interval.FirstTime, precision))
+                foreach (var itemInterval in provider.GetIntervals(itemType, interval.FirstTime, precision))
                 {
                     // This counts every interval returned, including ones skipped below for having
                     // no offset.
                     ++itemsCount;
-                    var pIntv = intv.GetOffsetFromInterval(interval, renderSize);
-                    if (pIntv == null)
+                    var offsets = itemInterval.GetOffsetFromInterval(interval, renderSize);
+                    if (offsets == null)
                         continue;
 
                     // Both ends are floored to whole pixels so neighbouring intervals land on the
                     // same pixel grid, and the one-pixel merge test below works on integers.
-                    var min = (int) Math.Floor(pIntv.Value.X);
-                    var max = (int) Math.Floor(pIntv.Value.Y);
+                    var min = (int) Math.Floor(offsets.Value.X);
+                    var max = (int) Math.Floor(offsets.Value.Y);
 
                     var rect = new Rect(new Point(min, y), new Size(max - min, style.Height));
                     // Only the running rectangle is compared, so intervals merge only when they
@@ -719,7 +719,7 @@ namespace CSM.Controls.TimelineControls
                     DrawRect(dc, style, aggregatedRect);
                     ++rectDrawn;
                 }
-                if (popn) {
+                if (opacityPushed) {
                     dc.Pop();
                 }
             }
@@ -772,9 +772,9 @@ namespace CSM.Controls.TimelineControls
             if (!offsets.HasValue)
                 return;
 
-            var x = offsets.Value.X;
-            var y = offsets.Value.Y;
-            var rect = new Rect(new Point(x, 0), new Size(y - x, renderSize.Height));
+            var start = offsets.Value.X;
+            var end = offsets.Value.Y;
+            var rect = new Rect(new Point(start, 0), new Size(end - start, renderSize.Height));
             dc.DrawRectangle(SelectionRegionBrush, null, rect);
         }
 
