@@ -86,8 +86,7 @@ namespace CSM.Controls
             }
             while (expected > RowDefinitions.Count)
             {
-                var row = new RowDefinition {Height = GridLength.Auto};
-                RowDefinitions.Add(row);
+                RowDefinitions.Add(new RowDefinition {Height = GridLength.Auto});
             }
         }
 

@@ -35,8 +35,7 @@ namespace CSM.Controls
         /// </summary>
         public static Color GetColor(CentralServer.Severity severity)
         {
-            SolidColorBrush brush = GetBrush(severity);
-            return brush.Color;
+            return GetBrush(severity).Color;
         }
     }
 }

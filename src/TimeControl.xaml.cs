@@ -496,11 +496,10 @@ namespace CSM.Controls
 			}
 
 			var key = e.Delta > 0 ? Key.Up : Key.Down;
-			var routedEvent = Keyboard.KeyDownEvent;
 
 			grid.RaiseEvent( new KeyEventArgs( Keyboard.PrimaryDevice, source, 0, key )
 			{
-				RoutedEvent = routedEvent
+				RoutedEvent = Keyboard.KeyDownEvent
 			} );
 		}
 
